@@ -99,6 +99,11 @@ namespace System.Windows
         /// <summary>Finds the property of that name on the type or its base types.</summary>
         internal static DependencyProperty Find(Type type, string name)
         {
+            // Static fields are set on first use of the type, so registration may not have run yet.
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            }
             lock (_registry)
             {
                 for (var t = type; t != null; t = t.BaseType)

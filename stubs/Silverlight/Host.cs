@@ -199,7 +199,8 @@ namespace Silverlight
 
         private void Render(FrameworkElement element, int depth, List<string> lines)
         {
-            if (!IsShown(element))
+            // A hidden embedded browser still plays the page it holds, so it stays on the screen.
+            if (!IsShown(element) && !(element is WebBrowser && element.Visibility == Visibility.Collapsed))
             {
                 return;
             }
@@ -219,15 +220,16 @@ namespace Silverlight
             }
         }
 
-        /// <summary>Not collapsed, and not turned edge-on by its projection.</summary>
         private static bool IsShown(FrameworkElement element)
         {
-            if (element == null || element.Visibility == Visibility.Collapsed)
-            {
-                return false;
-            }
+            return element != null && element.Visibility != Visibility.Collapsed;
+        }
+
+        /// <summary>Turned edge-on by its projection, as the face of a flipped button is.</summary>
+        private static bool IsTurnedAway(FrameworkElement element)
+        {
             var projection = element.Projection as PlaneProjection;
-            return projection == null || Math.Abs(projection.RotationY) % 180 != 90;
+            return projection != null && Math.Abs(projection.RotationY) % 180 == 90;
         }
 
         private static string Describe(FrameworkElement element, out bool goesDeeper)
@@ -268,7 +270,7 @@ namespace Silverlight
             else if (element is WebBrowser)
             {
                 var source = ((WebBrowser)element).Source;
-                text = "browser " + (source == null ? "(blank)" : source.OriginalString);
+                text = "browser " + (source == null ? "(blank)" : source.OriginalString) + (element.Visibility == Visibility.Collapsed ? " (hidden)" : string.Empty);
             }
             else if (element is MediaElement)
             {
@@ -287,33 +289,42 @@ namespace Silverlight
             return element.GetType().Name + (string.IsNullOrEmpty(element.Name) ? string.Empty : "#" + element.Name) + (text == null ? string.Empty : " " + text);
         }
 
-        /// <summary>The texts that the element and the shown elements below it display, joined.</summary>
+        /// <summary>
+        /// The texts that the element and the shown elements below it display, joined; a text on a face
+        /// turned away by its projection is put in parentheses.
+        /// </summary>
         internal static string TextOf(FrameworkElement element)
         {
             var texts = new List<string>();
-            CollectText(element, texts);
+            CollectText(element, texts, false);
             return string.Join(" | ", texts);
         }
 
-        private static void CollectText(FrameworkElement element, List<string> texts)
+        private static void CollectText(FrameworkElement element, List<string> texts, bool turnedAway)
         {
             if (!IsShown(element))
             {
                 return;
             }
+            turnedAway = turnedAway || IsTurnedAway(element);
             var textBlock = element as TextBlock;
             var content = element is ContentControl ? ((ContentControl)element).Content : null;
+            string text = null;
             if (textBlock != null && !string.IsNullOrEmpty(textBlock.Text))
             {
-                texts.Add(textBlock.Text);
+                text = textBlock.Text;
             }
             else if (content != null && !(content is UIElement) && ((ContentControl)element).ContentTemplate == null)
             {
-                texts.Add(content.ToString());
+                text = content.ToString();
+            }
+            if (text != null)
+            {
+                texts.Add(turnedAway ? "(" + text + ")" : text);
             }
             foreach (var child in element.LogicalChildren.ToList())
             {
-                CollectText(child, texts);
+                CollectText(child, texts, turnedAway);
             }
         }
 

@@ -80,9 +80,17 @@ namespace System.Windows
         {
             var root = this.Create(content);
             var element = root as FrameworkElement;
-            if (element != null)
+            if (element != null && element.NameScope == null)
             {
                 element.NameScope = _scope;
+            }
+            else if (element != null)
+            {
+                // A user control keeps the names of its own XAML and takes the template's beside them.
+                foreach (var pair in _scope)
+                {
+                    element.NameScope[pair.Key] = pair.Value;
+                }
             }
             return (DependencyObject)root;
         }
