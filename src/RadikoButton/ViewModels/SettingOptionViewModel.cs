@@ -20,12 +20,10 @@ namespace Zenvovan.RadikoButton.ViewModels
             }
             set
             {
-                // The event name "UseMediaElement" differs from this property's spelled name, so a
-                // binding to UseMediaElemet is not notified of changes.
                 if ( this._useMediaElement != value )
                 {
                     this._useMediaElement = value;
-                    this.SendPropertyChanged( "UseMediaElement" );
+                    this.SendPropertyChanged( "UseMediaElemet" );
                 }
             }
         }

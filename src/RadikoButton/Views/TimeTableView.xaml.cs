@@ -90,6 +90,9 @@ namespace Zenvovan.RadikoButton.Views
             this.LogoAreaSV.ScrollToLeft();
             if (this.TimetableVm != null)
             {
+                // The labels and programme blocks of an earlier drawing are taken away first.
+                this.TimetableArea.Children.Clear();
+                this.LogoArea.Children.Clear();
                 // Columns follow the dictionary's key order, and the station count sets the column
                 // count.
                 int stationCounts = this.TimetableVm.RadioPrograms.Keys.Count;
