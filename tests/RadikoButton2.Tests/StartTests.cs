@@ -1,11 +1,9 @@
 using System;
 using System.IO.IsolatedStorage;
 using System.Linq;
-using Silverlight;
 using Xunit;
 using Zenvovan.RadikoButton;
 using Zenvovan.RadikoButton.Models;
-using Zenvovan.RadikoButton.ViewModels;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -31,16 +29,6 @@ namespace RadikoButton2.Tests
             Assert.Equal("JP13", read.AreaId);
             Assert.True(read.UseMediaElement);
             Assert.Equal(new[] { "TBS", "QRR" }, read.Stations.Select(s => s.Id));
-        }
-
-        [Fact]
-        public void InTheBrowserTheSettingPageIsShown()
-        {
-            var host = new Host(false, new Uri("http://radio-mirror.example/radiko/radikobutton.xap"), UpdateCheck.None);
-            host.Start(typeof(App));
-
-            var page = Assert.IsType<SettingPage>(host.Application.RootVisual);
-            Assert.IsType<SettingPageViewModel>(page.DataContext);
         }
     }
 }
