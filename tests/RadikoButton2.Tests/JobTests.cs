@@ -173,7 +173,7 @@ namespace RadikoButton2.Tests
         [Fact]
         public void ButtonsShowTheProgrammeOnAirAndKeepItCurrent()
         {
-            using (var server = AppSession.ServerWith(P("TBS", "朝の番組", -600, 3), P("TBS", "次の番組", 3, 600), P("QRR", "昼の番組", -600, 600)))
+            using (var server = AppSession.ServerWith(P("TBS", "朝の番組", -120, 3), P("TBS", "次の番組", 3, 120), P("QRR", "昼の番組", -120, 120)))
             {
                 var host = AppSession.Start(server, true, AppSession.Setting("JP13", false, "TBS", "QRR"));
                 host.Act("click スタート");
@@ -219,7 +219,7 @@ namespace RadikoButton2.Tests
         [Fact]
         public void ScheduledProgrammeTunesThePlayerThenMutesAtItsEnd()
         {
-            using (var server = AppSession.ServerWith(P("TBS", "朝の番組", -600, 14), P("TBS", "次の番組", 14, 600), P("QRR", "昼の番組", -600, 600)))
+            using (var server = AppSession.ServerWith(P("TBS", "朝の番組", -120, 14), P("TBS", "次の番組", 14, 120), P("QRR", "昼の番組", -120, 120)))
             {
                 var host = AppSession.Start(server, true, AppSession.Setting("JP13", false, "TBS", "QRR")).StartPlayer();
                 host.Act("click 番組表");

@@ -29,6 +29,10 @@ namespace RadikoButton2.Tests
             Assert.Equal("JP13", read.AreaId);
             Assert.True(read.UseMediaElement);
             Assert.Equal(new[] { "TBS", "QRR" }, read.Stations.Select(s => s.Id));
+
+            read.AreaId = null;
+            read.SaveSetting();
+            Assert.Equal("<Settings />", AppSession.ReadSetting().ToString());
         }
     }
 }
