@@ -210,6 +210,8 @@ namespace RadikoButton2.Tests
             Assert.Contains("== window 680x500 ==", host.Screen());
             host.Act("drag ResizeThumbRight 5000 0");
             Assert.Contains("== window 680x500 ==", host.Screen());
+            host.Run(() => host.Find<System.Windows.Controls.ScrollViewer>("TimetableAreaSV").ScrollToHorizontalOffset(120));
+            Assert.Equal(120, host.Find<System.Windows.Controls.ScrollViewer>("LogoAreaSV").HorizontalOffset);
             host.Act("press ProgramInfo");
             Assert.Equal("window moved by the user: window", host.Outside.Last());
             host.Act("click X");
@@ -255,6 +257,11 @@ namespace RadikoButton2.Tests
             host.Act("click PlayerCloseButton");
             Assert.True(host.Ended);
             Assert.Null(host.Failure);
+
+            var setting = AppSession.Start(true);
+            Assert.Equal(new[] { 640d, 480d }, new[] { setting.Application.MainWindow.Width, setting.Application.MainWindow.Height });
+            setting.Act("click btnClose");
+            Assert.True(setting.Ended);
         }
 
         [Fact]
