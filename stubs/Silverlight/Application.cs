@@ -12,21 +12,18 @@ namespace System.Windows
         NotInstalled,
         Installing,
         Installed,
-        InstallFailed,
     }
 
     public enum WindowState
     {
         Normal,
         Minimized,
-        Maximized,
     }
 
     public enum WindowStyle
     {
         SingleBorderWindow,
         None,
-        BorderlessRoundCornersWindow,
     }
 
     public class StartupEventArgs : EventArgs

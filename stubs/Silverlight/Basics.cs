@@ -44,14 +44,12 @@ namespace System.Windows
     public enum MessageBoxButton
     {
         OK,
-        OKCancel,
     }
 
     public enum MessageBoxResult
     {
         None,
         OK,
-        Cancel,
     }
 
     public struct Thickness
@@ -140,11 +138,6 @@ namespace System.Windows
 
     public static class MessageBox
     {
-        public static MessageBoxResult Show(string messageBoxText)
-        {
-            return Show(messageBoxText, string.Empty, MessageBoxButton.OK);
-        }
-
         /// <summary>Printed by the host; the user answers OK.</summary>
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
@@ -221,8 +214,6 @@ namespace System.Windows.Input
 
     public static class Cursors
     {
-        public static readonly Cursor Arrow = new Cursor("Arrow");
-        public static readonly Cursor Hand = new Cursor("Hand");
         public static readonly Cursor SizeNS = new Cursor("SizeNS");
         public static readonly Cursor SizeWE = new Cursor("SizeWE");
     }

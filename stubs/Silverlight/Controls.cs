@@ -22,25 +22,11 @@ namespace System.Windows.Controls
     public class Control : FrameworkElement
     {
         public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Reg<Control, bool>("IsEnabled", true);
-        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Reg<Control, Brush>("Background");
-        public static readonly DependencyProperty ForegroundProperty = DependencyProperty.Reg<Control, Brush>("Foreground");
 
         public bool IsEnabled
         {
             get { return (bool)GetValue(IsEnabledProperty); }
             set { SetValue(IsEnabledProperty, value); }
-        }
-
-        public Brush Background
-        {
-            get { return (Brush)GetValue(BackgroundProperty); }
-            set { SetValue(BackgroundProperty, value); }
-        }
-
-        public Brush Foreground
-        {
-            get { return (Brush)GetValue(ForegroundProperty); }
-            set { SetValue(ForegroundProperty, value); }
         }
 
         protected virtual void OnMouseEnter(MouseEventArgs e)
@@ -236,7 +222,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), null);
         public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), null);
         public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
-        public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
 
         private readonly RowDefinitionCollection _rowDefinitions = new RowDefinitionCollection();
         private readonly ColumnDefinitionCollection _columnDefinitions = new ColumnDefinitionCollection();
@@ -256,29 +241,14 @@ namespace System.Windows.Controls
             element.SetValue(RowProperty, value);
         }
 
-        public static int GetRow(FrameworkElement element)
-        {
-            return (int)element.GetValue(RowProperty);
-        }
-
         public static void SetColumn(FrameworkElement element, int value)
         {
             element.SetValue(ColumnProperty, value);
         }
 
-        public static int GetColumn(FrameworkElement element)
-        {
-            return (int)element.GetValue(ColumnProperty);
-        }
-
         public static void SetRowSpan(FrameworkElement element, int value)
         {
             element.SetValue(RowSpanProperty, value);
-        }
-
-        public static void SetColumnSpan(FrameworkElement element, int value)
-        {
-            element.SetValue(ColumnSpanProperty, value);
         }
     }
 

@@ -14,13 +14,11 @@ namespace System.Windows.Data
     public enum BindingMode
     {
         OneWay,
-        OneTime,
         TwoWay,
     }
 
     public enum RelativeSourceMode
     {
-        TemplatedParent,
         Self,
         FindAncestor,
     }
@@ -77,11 +75,6 @@ namespace System.Windows.Data
             _target = target;
             _property = property;
             _binding = binding;
-        }
-
-        public Binding ParentBinding
-        {
-            get { return _binding; }
         }
 
         internal void Detach()

@@ -11,8 +11,6 @@ namespace System.Windows
     {
         public PropertyMetadata(object defaultValue) : this(defaultValue, null) { }
 
-        public PropertyMetadata(PropertyChangedCallback propertyChangedCallback) : this(null, propertyChangedCallback) { }
-
         public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback)
         {
             this.DefaultValue = defaultValue;
@@ -160,11 +158,6 @@ namespace System.Windows
             return dp.DefaultValue;
         }
 
-        internal bool HasLocalValue(DependencyProperty dp)
-        {
-            return _values.ContainsKey(dp);
-        }
-
         public void SetValue(DependencyProperty dp, object value)
         {
             var oldValue = this.GetValue(dp);
@@ -172,17 +165,6 @@ namespace System.Windows
             if (!object.Equals(oldValue, value))
             {
                 this.OnValueChanged(dp, oldValue, value);
-            }
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            var oldValue = this.GetValue(dp);
-            _values.Remove(dp);
-            var newValue = this.GetValue(dp);
-            if (!object.Equals(oldValue, newValue))
-            {
-                this.OnValueChanged(dp, oldValue, newValue);
             }
         }
 

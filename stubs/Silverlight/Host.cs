@@ -277,7 +277,7 @@ namespace Silverlight
                 var media = (MediaElement)element;
                 text = "media " + (media.Source == null ? "(none)" : media.Source.OriginalString) + " " + media.CurrentState;
             }
-            var background = element is Panel ? ((Panel)element).Background : element is Control ? ((Control)element).Background : null;
+            var background = element is Panel ? ((Panel)element).Background : null;
             if (background != null)
             {
                 text = (text == null ? string.Empty : text + " ") + "bg " + background;

@@ -2,43 +2,19 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Controls.Primitives;
-using System.Windows.Markup;
 
 namespace System.Windows.Controls
 {
-    public class ItemCollection : ObservableCollection<object>
-    {
-    }
-
-    /// <summary>Makes one container per item, from ItemTemplate, with the item as its DataContext.</summary>
-    [ContentProperty("Items")]
+    /// <summary>Makes one container per item of ItemsSource, from ItemTemplate, with the item as its DataContext.</summary>
     public class ItemsControl : Control
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Reg<ItemsControl, IEnumerable>("ItemsSource", null, (c, e) => c.OnItemsSourceChanged((IEnumerable)e.OldValue, (IEnumerable)e.NewValue));
         public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Reg<ItemsControl, DataTemplate>("ItemTemplate", null, (c, e) => c.Regenerate());
 
-        private readonly ItemCollection _items = new ItemCollection();
         private readonly List<FrameworkElement> _containers = new List<FrameworkElement>();
-
-        public ItemsControl()
-        {
-            _items.CollectionChanged += (s, e) =>
-            {
-                if (this.ItemsSource == null)
-                {
-                    this.Regenerate();
-                }
-            };
-        }
-
-        public ItemCollection Items
-        {
-            get { return _items; }
-        }
 
         public IEnumerable ItemsSource
         {
@@ -54,7 +30,7 @@ namespace System.Windows.Controls
 
         internal List<object> ItemList
         {
-            get { return this.ItemsSource != null ? this.ItemsSource.Cast<object>().ToList() : _items.ToList(); }
+            get { return this.ItemsSource != null ? this.ItemsSource.Cast<object>().ToList() : new List<object>(); }
         }
 
         internal List<FrameworkElement> Containers

@@ -27,10 +27,8 @@ namespace System.Windows.Media
 
     public static class Colors
     {
-        public static Color Black { get { return Color.FromArgb(255, 0, 0, 0); } }
         public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
         public static Color White { get { return Color.FromArgb(255, 255, 255, 255); } }
-        public static Color Transparent { get { return Color.FromArgb(0, 255, 255, 255); } }
     }
 
     public abstract class Brush : DependencyObject

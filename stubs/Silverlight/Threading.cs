@@ -38,11 +38,6 @@ namespace System.Windows.Threading
             }
         }
 
-        public bool CheckAccess()
-        {
-            return SynchronizationContext.Current == _context;
-        }
-
         public void BeginInvoke(Action a)
         {
             this.Post(a);
