@@ -204,14 +204,17 @@ namespace System.Windows
             return expression;
         }
 
-        /// <summary>Evaluates every binding on this object again.</summary>
-        internal void RefreshBindings()
+        /// <summary>Evaluates the bindings on this object again, all but the one on the property given.</summary>
+        internal void RefreshBindings(DependencyProperty except = null)
         {
             if (_bindings != null)
             {
-                foreach (var expression in new List<BindingExpression>(_bindings.Values))
+                foreach (var pair in new List<KeyValuePair<DependencyProperty, BindingExpression>>(_bindings))
                 {
-                    expression.Refresh();
+                    if (pair.Key != except)
+                    {
+                        pair.Value.Refresh();
+                    }
                 }
             }
         }

@@ -200,6 +200,7 @@ namespace System.Windows
             base.OnValueChanged(dp, oldValue, newValue);
             if (dp == DataContextProperty)
             {
+                this.RefreshBindings(DataContextProperty);
                 foreach (var child in this.LogicalChildren.ToList())
                 {
                     child.TreeChanged();

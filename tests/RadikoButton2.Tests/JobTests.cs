@@ -11,6 +11,12 @@ namespace RadikoButton2.Tests
     /// <summary>One test a job of the app, played as the user does through the host.</summary>
     public class JobTests
     {
+        /// <summary>The screen lines of the items of that list.</summary>
+        private static string[] Items(Host host, string list)
+        {
+            return host.Screen().Split(Environment.NewLine).SkipWhile(l => !l.Contains(list)).Skip(1).TakeWhile(l => l.Contains("ListBoxItem")).Select(l => l.Trim()).ToArray();
+        }
+
         private static Tuple<string, string, double, double> P(string station, string title, double start, double end)
         {
             return Tuple.Create(station, title, start, end);
@@ -23,8 +29,7 @@ namespace RadikoButton2.Tests
 
             Assert.IsType<Zenvovan.RadikoButton.ViewModels.SettingPageViewModel>(Assert.IsType<SettingPage>(host.Application.RootVisual).DataContext);
             var screen = host.Screen();
-            var areas = screen.Split(Environment.NewLine).SkipWhile(l => !l.Contains("AreaList")).Skip(1).Take(4).Select(l => l.Trim());
-            Assert.Equal(new[] { "ListBoxItem - 北海道", "ListBoxItem > 東京", "ListBoxItem - 大阪", "ListBoxItem - 福岡" }, areas);
+            Assert.Equal(new[] { "ListBoxItem - 北海道", "ListBoxItem > 東京", "ListBoxItem - 大阪", "ListBoxItem - 福岡" }, Items(host, "AreaList"));
             Assert.Contains("ListBoxItem - TBSラジオ", screen);
             Assert.Contains("\"Version: 1.0.0\"", screen);
             Assert.Contains("\"http://radio-mirror.example/radiko/\"", screen);
@@ -52,10 +57,10 @@ namespace RadikoButton2.Tests
             host.Act("click 追加");
             Assert.Equal("AddButton is disabled", host.Do("click AddButton"));
             host.Act("click すべて追加");
-            Assert.Equal(5, host.Screen().Split(Environment.NewLine).SkipWhile(l => !l.Contains("SwitchList")).Skip(1).TakeWhile(l => l.Contains("ListBoxItem")).Count());
+            Assert.Equal(5, Items(host, "SwitchList").Length);
             host.Act("select SwitchList ラジオ日本");
             host.Act("click 削除");
-            Assert.Equal(4, host.Screen().Split(Environment.NewLine).SkipWhile(l => !l.Contains("SwitchList")).Skip(1).TakeWhile(l => l.Contains("ListBoxItem")).Count());
+            Assert.Equal(4, Items(host, "SwitchList").Length);
             Assert.DoesNotContain("(disabled)", host.Line("SaveButton"));
             host.Act("click すべて削除");
 
@@ -80,7 +85,7 @@ namespace RadikoButton2.Tests
             next.Start(typeof(App));
             Assert.NotNull(next.Line("ListBoxItem > 大阪"));
             Assert.NotNull(next.Line("\"JP27\""));
-            Assert.Equal(2, next.Screen().Split(Environment.NewLine).SkipWhile(l => !l.Contains("SwitchList")).Skip(1).TakeWhile(l => l.Contains("ListBoxItem")).Count());
+            Assert.Equal(2, Items(next, "SwitchList").Length);
 
             var malformed = AppSession.Start(false, "<Settings><AreaId>JP27</AreaId>");
             Assert.NotNull(malformed.Line("ListBoxItem > 東京"));
