@@ -133,27 +133,29 @@ namespace Zenvovan.RadikoButton
             wc.Encoding = Encoding.UTF8;
             wc.DownloadStringCompleted += (sender, e) =>
                 {
-                    // Cancellation and network errors return without calling the handler, so the
-                    // caller is never told.
+                    // Cancellation and network errors reach the handler as null, as a parse
+                    // failure does.
                     if (e.Cancelled)
                     {
+                        downloadHanlder(null);
                         return;
                     }
                     if (e.Error != null)
                     {
+                        downloadHanlder(null);
                         return;
                     }
+                    XElement xml;
                     try
                     {
-                        XElement xml = XElement.Parse(e.Result);
-                        downloadHanlder(xml);
+                        xml = XElement.Parse(e.Result);
                     }
                     catch
                     {
-                        // The handler gets null when parsing fails, and also when the handler
-                        // itself throws, which calls it a second time.
-                        downloadHanlder(null);
+                        // The handler gets null when parsing fails; it is called once.
+                        xml = null;
                     }
+                    downloadHanlder(xml);
                 };
             wc.DownloadStringAsync(url);
 

@@ -2,9 +2,14 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using Silverlight;
 using Xunit;
 using Zenvovan.RadikoButton;
+using Zenvovan.RadikoButton.ViewModels;
+using Zenvovan.RadikoButton.Views;
+using Zenvovan.Toolkit.MVC;
 
 namespace RadikoButton2.Tests
 {
@@ -119,6 +124,10 @@ namespace RadikoButton2.Tests
 
             host.Act("click オプション");
             Assert.Contains("[ ]", host.Line("UseAsxForNHK"));
+            var option = (SettingOptionViewModel)host.Find<System.Windows.Controls.CheckBox>("UseAsxForNHK").DataContext;
+            host.Run(() => option.UseMediaElemet = true);
+            Assert.Contains("[x]", host.Line("UseAsxForNHK"));
+            host.Run(() => option.UseMediaElemet = false);
             host.Act("check UseAsxForNHK on");
             host.Act("click OK");
             Assert.True(settings.UseMediaElement);
@@ -173,14 +182,20 @@ namespace RadikoButton2.Tests
 
             host.Act("select PresetButtons ミュート");
             Assert.Contains("media (none) Closed", host.Line("mediaPlayer"));
+
+            // A programme of a station that has no button selects none.
+            host.Run(() => ((App)host.Application).RadioPrograms.CurrentPlayingProgram = new Zenvovan.RadikoButton.Models.RadioProgram { StationId = "NOSUCH" });
+            Assert.Null(host.Line("ListBoxItem > "));
+            Assert.Contains("player/_MUTE_", host.Line("WebBrowserControl"));
         }
 
         [Fact]
         public void ButtonsShowTheProgrammeOnAirAndKeepItCurrent()
         {
+            Host host;
             using (var server = AppSession.ServerWith(P("TBS", "朝の番組", -120, 3), P("TBS", "次の番組", 3, 120), P("QRR", "昼の番組", -120, 120)))
             {
-                var host = AppSession.Start(server, true, AppSession.Setting("JP13", false, "TBS", "QRR"));
+                host = AppSession.Start(server, true, AppSession.Setting("JP13", false, "TBS", "QRR"));
                 host.Act("click スタート");
                 Assert.Contains("(disabled)", host.Line("TimetableButton"));
 
@@ -190,6 +205,11 @@ namespace RadikoButton2.Tests
                 Assert.True(host.WaitUntil(() => host.Line("次の番組") != null, 8));
                 Assert.Null(host.Line("朝の番組"));
             }
+
+            // With the server gone the download fails, and the load still ends.
+            var programs = new Zenvovan.RadikoButton.Models.RadioPrograms();
+            host.Run(() => programs.RefreshProgramsAsync(((App)host.Application).Settings.Stations));
+            Assert.True(host.WaitUntil(() => programs.IsReady, 5));
         }
 
         [Fact]
@@ -211,6 +231,14 @@ namespace RadikoButton2.Tests
             Assert.Contains("21:00 - 01:00: TBS ナイトトーク 月見 四郎", host.Line("ProgramInfo"));
             host.Act("select TimeTableTabs 1");
             Assert.NotNull(host.Line("\"05:00\""));
+
+            // Loaded again, today's view hears its view model once, and a new drawing replaces the old.
+            host.Act("select TimeTableTabs 0");
+            var today = ((MainPageViewModel)((MainPage)host.Application.RootVisual).DataContext).TimeTableWindowVm.TimeTables[0];
+            var handlers = ((Delegate)typeof(NotifyPropertyBase).GetField("PropertyChanged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(today)).GetInvocationList();
+            Assert.Single(handlers, h => h.Target is TimeTableView);
+            host.Run(() => today.Reset(today.DTStart.AddHours(1)));
+            Assert.Equal(24, host.Screen().Split(Environment.NewLine).Count(l => Regex.IsMatch(l, "TextBlock \"\\d\\d:00\" fg")));
             host.Act("drag ResizeThumbBottomRight 40 20");
             Assert.Contains("== window 680x500 ==", host.Screen());
             host.Act("drag ResizeThumbRight 5000 0");

@@ -13,6 +13,25 @@ namespace RadikoButton2.Tests
     /// <summary>The toolkit's commands, converters and conversions.</summary>
     public class ToolkitTests
     {
+        /// <summary>A view model that refreshes its commands on every change, one of them taking a number.</summary>
+        private class CountViewModel : ViewModelBase
+        {
+            public CountViewModel()
+            {
+                this.IsForceRefreshCommand = true;
+            }
+
+            public System.Windows.Input.ICommand StepCommand
+            {
+                get { return GetCommand("StepCommand", () => new DelegateCommand<int>(n => { }, n => n >= 0)); }
+            }
+
+            public void Change()
+            {
+                this.SendPropertyChanged("Count");
+            }
+        }
+
         [Fact]
         public void CommandTellsOnlyChangesAndIsMadeOnce()
         {
@@ -30,6 +49,12 @@ namespace RadikoButton2.Tests
             AppSession.Start(false);
             var home = new HomeViewModel();
             Assert.Same(home.HomeStartCommand, home.HomeStartCommand);
+
+            // A change refreshes a command that takes a number with no parameter at hand.
+            var counter = new CountViewModel();
+            var step = counter.StepCommand;
+            counter.Change();
+            Assert.True(step.CanExecute(null));
         }
 
         [Fact]

@@ -86,6 +86,7 @@ namespace Zenvovan.RadikoButton.Models
 		}
 
 		private List<RadioProgram> _scheduledPrograms = new List<RadioProgram>();
+		private EventHandler _timerTickedHandler;
         private ObservableCollection<RadioProgram> _radioPrograms = new ObservableCollection<RadioProgram>();
 
         public RadioPrograms()
@@ -112,8 +113,8 @@ namespace Zenvovan.RadikoButton.Models
             var programsXmlUri = ds.GetProgramsApi(stationIds);
             Action<XElement> loadCompletedAction = (xml) =>
             {
-                // Any exception from parsing or from the handlers is swallowed, so a failed load
-                // can leave IsReady false with no notice.
+                // Any exception from parsing or from the handlers is shown to the user, and IsReady
+                // stays false.
                 try
                 {
                     if (xml != null)
@@ -125,8 +126,10 @@ namespace Zenvovan.RadikoButton.Models
                     OnRadioProgramLoadCompleted();
                     IsReady = true;
                 }
-                catch
-                { }    
+                catch (Exception ex)
+                {
+                    ((App)Application.Current).ShowExceptionMessage(ex);
+                }
             };
             // あとは非同期で取れるままに
             ds.LoadXml(programsXmlUri, xml => loadCompletedAction(xml));
@@ -193,15 +196,16 @@ namespace Zenvovan.RadikoButton.Models
 			tickAction(); // 最初に一回実行
 			// 以後はタイマー発火
 			App app = Application.Current as App;
-			// Each load adds another timer handler and never removes the old one, and old handlers
-			// still refresh whatever _radioPrograms holds now.
-			app.ApplicationTimerTicked += (sender, e) => { tickAction(); };
+			// The handler of an earlier load is taken away first, so each tick refreshes once.
+			app.ApplicationTimerTicked -= _timerTickedHandler;
+			_timerTickedHandler = (sender, e) => { tickAction(); };
+			app.ApplicationTimerTicked += _timerTickedHandler;
 		}
 
 		private void RadioProgramIsScheduledChanged(RadioProgram prog)
 		{
 			// Matching by Id rather than by reference treats a reloaded copy of the same broadcast
-			// as already present, but Remove still needs the very same instance.
+			// as already present, and removes it by Id too.
 			var existed = _scheduledPrograms.Any(p => p.Id == prog.Id);
 			if (!existed && prog.IsScheduled)
 			{
@@ -209,7 +213,7 @@ namespace Zenvovan.RadikoButton.Models
 			}
 			else if (existed && !prog.IsScheduled)
 			{
-				_scheduledPrograms.Remove(prog);
+				_scheduledPrograms.RemoveAll(p => p.Id == prog.Id);
 			}
 		}
 	}

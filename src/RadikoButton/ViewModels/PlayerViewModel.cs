@@ -67,13 +67,12 @@ namespace Zenvovan.RadikoButton.ViewModels
                 if (_selectedStation != value)
                 {
                     _selectedStation = value;
-                    // Setting null stores the value but raises no change notification, so the view
-                    // keeps showing the previous selection.
                     if (_selectedStation != null)
                     {
                         var station = _selectedStation.Station;
-                        SendPropertyChanged(PropNameSelectedStation);
                     }
+                    // A null selection is announced too, so the view clears its highlight.
+                    SendPropertyChanged(PropNameSelectedStation);
                 }
             }
         }
@@ -201,8 +200,8 @@ namespace Zenvovan.RadikoButton.ViewModels
                         SelectedStation = Stations.FirstOrDefault(s => s.Station.IsMute);
                         return;
                     }
-                    // If no button matches the station id, FirstOrDefault yields null, and the
-                    // setter then stores null without notifying.
+                    // If no button matches the station id, FirstOrDefault yields null, and no
+                    // button stays selected.
                     SelectedStation = Stations.FirstOrDefault(s => s.Station.Id == currentProg.StationId);
                 }
             };

@@ -412,9 +412,11 @@ namespace Zenvovan.RadikoButton.ViewModels
                             }
                         }
                     }
-                    // Without a saved region, JP13 is used; it only takes effect if the XML
-                    // contains an area with that id, otherwise SelectedArea stays null.
-                    var areaid = ((App)Application.Current).Settings.AreaId ?? "JP13"; //東京
+                    // Without a saved region (none, or the empty id saved with no region), JP13 is
+                    // used; it only takes effect if the XML contains an area with that id,
+                    // otherwise SelectedArea stays null.
+                    var areaid = ((App)Application.Current).Settings.AreaId;
+                    areaid = string.IsNullOrEmpty(areaid) ? "JP13" : areaid; //東京
                     this.SelectedArea = _stationMap.Keys.FirstOrDefault(k => k.Id == areaid);
 
                     this.Areas.Refresh();

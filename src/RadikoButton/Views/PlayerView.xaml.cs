@@ -48,6 +48,11 @@ namespace Zenvovan.RadikoButton.Views
             switch (e.PropertyName)
             {
                 case "SelectedStation":
+                    // No button selected leaves the player as it is.
+                    if (this.PlayerVm.SelectedStation == null)
+                    {
+                        break;
+                    }
                     var s = this.PlayerVm.SelectedStation.Station;
 
                     // Nothing happens when the station's player page is already shown, so

@@ -40,6 +40,7 @@ namespace Zenvovan.RadikoButton.Views
             // Keeps the logo strip's horizontal scroll in step with the timetable's.
             this.TrackScrollViewer(sv);
             this.Loaded += this.TimeTableView_Loaded;
+            this.Unloaded += this.TimeTableView_Unloaded;
         }
 
         /// <summary>
@@ -53,9 +54,22 @@ namespace Zenvovan.RadikoButton.Views
             if (this.TimetableVm != null)
             {
                 this.RenderTimeTable();
-                // This is attached on each Loaded event, so a view loaded again gets a second
-                // handler and redraws twice.
+                // Attached on each Loaded event and taken away on Unloaded, so a view loaded again
+                // still redraws once.
                 this.TimetableVm.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(vm_PropertyChanged);
+            }
+        }
+
+        /// <summary>
+        /// TimeTableView_Unloadedイベント ハンドラ
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void TimeTableView_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (this.TimetableVm != null)
+            {
+                this.TimetableVm.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(vm_PropertyChanged);
             }
         }
 

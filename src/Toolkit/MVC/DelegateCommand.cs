@@ -54,9 +54,9 @@ namespace Zenvovan.Toolkit.MVC {
 		}
 
 		public bool CanExecute(object paramater) {
-			// A null parameter throws when T is a value type; a parameter of another type throws
-			// on the cast.
-			bool tempCanExecute = _canExecute((T)paramater);
+			// A null parameter, as a refresh of all commands passes, stands for T's default; a
+			// parameter of another type throws on the cast.
+			bool tempCanExecute = _canExecute((T)(paramater ?? default(T)));
 
 			if (_canExecuteCache != tempCanExecute) {
 				_canExecuteCache = tempCanExecute;
@@ -71,7 +71,7 @@ namespace Zenvovan.Toolkit.MVC {
 		public event EventHandler CanExecuteChanged;
 
 		public void Execute(object paramater) {
-			_executeAction((T)paramater);
+			_executeAction((T)(paramater ?? default(T)));
 		}
 	}
 }
