@@ -29,7 +29,6 @@ namespace Zenvovan.RadikoButton.ViewModels
         {
             AppVersion = string.Format("Version: {0}", App.Version);
             Area = ((App)Application.Current).Settings.AreaId;
-            var ds = new DataService();
             Host = DataService.HostUrl;
         }
     }

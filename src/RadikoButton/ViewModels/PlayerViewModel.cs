@@ -67,10 +67,6 @@ namespace Zenvovan.RadikoButton.ViewModels
                 if (_selectedStation != value)
                 {
                     _selectedStation = value;
-                    if (_selectedStation != null)
-                    {
-                        var station = _selectedStation.Station;
-                    }
                     // A null selection is announced too, so the view clears its highlight.
                     SendPropertyChanged(PropNameSelectedStation);
                 }

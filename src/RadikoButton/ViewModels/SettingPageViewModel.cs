@@ -407,7 +407,7 @@ namespace Zenvovan.RadikoButton.ViewModels
                             var stationElems = areaElem.Descendants(ns + "Station");
                             foreach (var stationElem in stationElems)
                             {
-                                var station = Station.CreateFromXml(stationElem); ;
+                                var station = Station.CreateFromXml(stationElem);
                                 _stationMap[area].Add(station);
                             }
                         }
