@@ -37,85 +37,85 @@ namespace Zenvovan.RadikoButton.ViewModels
             {
                 //時間帯毎の背景色をセットする
                 var hour = DTLabel.Hour;
-                byte r_white; byte g_white; byte b_white;
+                byte r; byte g; byte b;
                 // Hours are grouped in pairs with one colour each, for example 14:30 falls in case
                 // 14 and gets r=245, g=119, b=0. Hours 22 and 23 fall to default.
                 switch (hour)
                 {
                     case 0:
                     case 1:
-                        g_white = 74;
-                        b_white = 148;
-                        r_white = 62;
+                        g = 74;
+                        b = 148;
+                        r = 62;
                         break;
                     case 2:
                     case 3:
-                        g_white = 92;
-                        b_white = 162;
-                        r_white = 93;
+                        g = 92;
+                        b = 162;
+                        r = 93;
                         break;
                     case 4:
                     case 5:
-                        g_white = 154;
-                        b_white = 159;
-                        r_white = 45;
+                        g = 154;
+                        b = 159;
+                        r = 45;
                         break;
                     case 6:
                     case 7:
-                        g_white = 203;
-                        b_white = 153;
-                        r_white = 72;
+                        g = 203;
+                        b = 153;
+                        r = 72;
                         break;
                     case 8:
                     case 9:
-                        g_white = 220;
-                        b_white = 148;
-                        r_white = 154;
+                        g = 220;
+                        b = 148;
+                        r = 154;
                         break;
                     case 10:
                     case 11:
-                        g_white = 240;
-                        b_white = 39;
-                        r_white = 255;
+                        g = 240;
+                        b = 39;
+                        r = 255;
                         break;
                     case 12:
                     case 13:
-                        g_white = 177;
-                        b_white = 27;
-                        r_white = 248;
+                        g = 177;
+                        b = 27;
+                        r = 248;
                         break;
                     case 14:
                     case 15:
-                        g_white = 119;
-                        b_white = 00;
-                        r_white = 245;
+                        g = 119;
+                        b = 00;
+                        r = 245;
                         break;
                     case 16:
                     case 17:
-                        g_white = 22;
-                        b_white = 57;
-                        r_white = 242;
+                        g = 22;
+                        b = 57;
+                        r = 242;
                         break;
                     case 18:
                     case 19:
-                        g_white = 32;
-                        b_white = 110;
-                        r_white = 179;
+                        g = 32;
+                        b = 110;
+                        r = 179;
                         break;
                     case 20:
                     case 21:
-                        g_white = 31;
-                        b_white = 106;
-                        r_white = 139;
+                        g = 31;
+                        b = 106;
+                        r = 139;
                         break;
                     default:
-                        g_white = 29;
-                        b_white = 111;
-                        r_white = 82;
+                        g = 29;
+                        b = 111;
+                        r = 82;
                         break;
                 }
                 // A new opaque brush is created on each read.
-                var bgColor = Color.FromArgb(255, r_white, g_white, b_white);
+                var bgColor = Color.FromArgb(255, r, g, b);
                 var brush = new SolidColorBrush(bgColor);
                 return brush;
             }
