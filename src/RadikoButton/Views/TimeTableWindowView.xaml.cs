@@ -15,15 +15,15 @@ namespace Zenvovan.RadikoButton.Views
         public TimeTableWindowView()
         {
             InitializeComponent();
-            this.Loaded += this.TimeTableView_Loaded;
+            this.Loaded += this.TimeTableWindowView_Loaded;
         }
 
         /// <summary>
-        /// TimeTableView_Loadedイベント ハンドラ
+        /// TimeTableWindowView_Loadedイベント ハンドラ
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void TimeTableView_Loaded(object sender, RoutedEventArgs e)
+        private void TimeTableWindowView_Loaded(object sender, RoutedEventArgs e)
         {
         }
 
