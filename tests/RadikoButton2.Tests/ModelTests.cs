@@ -7,7 +7,7 @@ using Zenvovan.RadikoButton.Models;
 
 namespace RadikoButton2.Tests
 {
-    /// <summary>The rules of the models that the jobs rest on.</summary>
+    /// <summary>The rules of the models.</summary>
     public class ModelTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Zenvovan.RadikoButton.ViewModels;
 
 namespace RadikoButton2.Tests
 {
-    /// <summary>The rules of the view models that the jobs rest on.</summary>
+    /// <summary>The rules of the view models.</summary>
     public class ViewModelTests
     {
         [Fact]

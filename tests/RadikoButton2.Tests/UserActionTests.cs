@@ -13,8 +13,8 @@ using Zenvovan.Toolkit.MVC;
 
 namespace RadikoButton2.Tests
 {
-    /// <summary>One test a job of the app, played as the user does through the host.</summary>
-    public class JobTests
+    /// <summary>One test for each thing the app does, played as the user does through the host.</summary>
+    public class UserActionTests
     {
         /// <summary>The screen lines of the items of that list.</summary>
         private static string[] Items(Host host, string list)
